@@ -1,0 +1,32 @@
+public sealed class Notifications {
+	public const string SHOW_COUNTDOWN = "countdown";
+	public const string PLAY_SOUND = "playSound";
+	public const string STOP_SOUND = "stopSound";
+	public const string PLAY_SOUND_LOOP = "playSoundLoop";
+	public const string PLAY_BGMUSIC = "playBgMusic";
+	public const string SHOW_MAIN = "showMain";
+	public const string HIDE_MAIN = "hideMain";
+	public const string SHOW_HELP = "showHelp";
+	public const string SHOW_OPTION = "showOption";
+	public const string SHOW_ACHIEVEMENT = "showAchievement";
+	public const string HIDE_HELP = "hideHelp";
+	public const string SHOW_RANK = "showRank";
+	public const string SHOW_RATE = "showRate";
+	public const string LOAD_GAME = "loadGame";
+	public const string SHOW_SELECT_CAR = "showSelectCar";
+	public const string HIDE_SELECT_CAR = "hideSelectCar";
+	public const string SHOW_NOT_ENOUGH_GOLD = "showNotEnoughGold";
+	public const string SHOW_MOTO_SELECTED_NOT_PURCHASED = "showNotPurchased";
+	public const string SHOW_HAVED_REINFORCED = "showHavedReinforced";
+	public const string SHOW_REINFORCED_CONFIRMED = "showReinforcedConfirmed";
+	public const string REINFORCED_CAR = "reinforcedCar";
+	public const string SHOW_EXIT = "showExit";
+	public const string START_GAME = "startGame";
+	public const string RESTART_GAME = "restartGame";
+	public const string PAUSE_GAME = "pauseGame";
+	public const string GAME_OVER = "gameOver";
+	public const string RESUME_GAME = "resumeGame";
+	public const string SOUND_OFF = "soundOff";
+	public const string UPDATE_GOLD = "updateGold";
+	public const string SHOW_FREE_GOLD= "showFreeGold";
+}

@@ -1,0 +1,13 @@
+using IceEngine.Patterns;
+using UnityEngine;
+
+public class ReinforcedConfirmedDlg : ConfirmDlg {
+	protected override void OnConfirm () {
+		Hide();
+		Facade.Instance.SendNotification(Notifications.REINFORCED_CAR, gameObject);
+	}
+	
+	protected virtual void OnCancel () {
+		Hide();
+	}
+}
