@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using IceEngine.Patterns;
 using IceEngine.Interfaces;
-using IceEngine.Maths;
 using IceEngine.Utils;
 
 public class CountDownShow : BasePopupUI {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
 using IceEngine.Utils;
-using ReceiveGift;
 
 public class GameUI : MonoBehaviour {
     

@@ -19,7 +19,7 @@ namespace IceEngine.Utils
                 f();
             }
             stopWatch.Stop();
-            Debug.Log(f.ToString() + " cost : " + stopWatch.ElapsedMilliseconds + " ms.");
+            UnityEngine.Debug.Log(f.ToString() + " cost : " + stopWatch.ElapsedMilliseconds + " ms.");
         }
 
         #endregion

@@ -1,0 +1,4 @@
+namespace IceDelegates
+{
+    public delegate void VOID_NON_PARAMS_FUNC();
+}

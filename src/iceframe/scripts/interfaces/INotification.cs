@@ -1,0 +1,8 @@
+namespace IceEngine.Interfaces
+{
+    public interface INotification
+    {
+        string Name { get; }
+        object Body { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using IceEngine.Interfaces;
+
+namespace IceEngine.Patterns
+{
+    public class Notification : INotification
+    {
+        public Notification(string name, object body)
+        {
+            Name = name;
+            Body = body;
+        }
+
+        public string Name { get; private set; }
+        public object Body { get; private set; }
+    }
+}
