@@ -36,6 +36,8 @@ public class UIMediator : Mediator
 	
 	public override void OnRegister()
 	{
+		LocalDB.Init();
+
 		// for main ui
 		Transform trans = GameObject.Find ("/UIRoot/Camera/Anchor").transform.Find ("MainUI");
 		main = trans.Find("MainDlg").GetComponent<MainMenu>();

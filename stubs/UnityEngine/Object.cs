@@ -45,6 +45,18 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keep = true;
         }
 
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in PlayerLoop.objects.ToArray())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.components)
+                    if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
+            }
+            return found.ToArray();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in PlayerLoop.objects.ToArray())

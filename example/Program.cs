@@ -1,0 +1,17 @@
+// The host program: loads "Menu" and reads one command a line (typed, piped or from a file) until quit.
+using System;
+
+public static class Program
+{
+    public static void Main()
+    {
+        Host.Start();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string output = Host.Run(line);
+            if (output == null) break;
+            Console.Write(output);
+        }
+    }
+}
