@@ -142,7 +142,7 @@ public class Game : MonoBehaviour {
 				}
 			}
 
-			if (!find) {
+			if (!find && _curSpeedState != SPEED_STATE.BRAKE) {
 				if (moveSpeed.z - Global.START_CAR_SPEED.z < 4) {
 					curSpeedState = SPEED_STATE.NORMAL;
 				} else {
@@ -175,7 +175,7 @@ public class Game : MonoBehaviour {
 					}
 				}
 			}
-			if (!find) {
+			if (!find && _curSpeedState != SPEED_STATE.BRAKE) {
 				if (moveSpeed.z - Global.START_CAR_SPEED.z < 4) {
 					curSpeedState = SPEED_STATE.NORMAL;
 				} else {
