@@ -66,12 +66,16 @@ public abstract class GameTest
         Do("tap play", "wait 1", "tap play", "wait 3");
     }
 
-    /// <summary>In the game, past the countdown: running.</summary>
-    protected static void Ride()
+    /// <summary>In the game, past the countdown: running; without traffic unless asked.</summary>
+    protected static void Ride(bool traffic = false)
     {
         EnterGame();
         Do("tap", "wait 4");
         Assert.Equal(Game.ST_RUN, Game.Instance.state);
+        if (traffic) return;
+        Car.ClearActiveCars();
+        for (int i = 0; i < Global.NPC_CAR_NAME.Length; i++) IceEngine.Utils.SafeObjPool<GameObject>.Clear(200 + i);
+        Static(typeof(PoliceCar), "_lastDeactiveTime", float.MaxValue);
     }
 
     protected static int Hud(string label) { return int.Parse(Text(HUD + label)); }

@@ -87,7 +87,7 @@ public class PauseDlg : BasePopupUI {
 				app.SendNotification(Notifications.SHOW_MAIN);
 				break;
 			case "Restart":
-				Hide();
+				transform.parent.gameObject.SetActiveRecursively(false);
 				app.SendNotification(Notifications.RESTART_GAME);
 				break;
 			case "Box":
