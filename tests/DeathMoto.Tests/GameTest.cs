@@ -24,6 +24,8 @@ public abstract class GameTest
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "deathmoto-tests");
         PlayerPrefs.DeleteAll();
         ResetLocalDB();
+        IceEngine.Utils.SafeObjPool<GameObject>.Clear();
+        IceEngine.Utils.SafeObjPool<SceneObject>.Clear();
         ((IList)typeof(Car).GetField("activeCars", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Facade.Instance.RemoveMediator(UIMediator.NAME);
         Facade.Instance.RemoveMediator(GameMediator.NAME);

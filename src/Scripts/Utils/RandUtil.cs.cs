@@ -32,7 +32,7 @@ namespace IceEngine.Utils
         {
             rngp.GetBytes(rb);
             int value = BitConverter.ToInt32(rb, 0);
-            value %= (max + 1);
+            value %= max;
             return value < 0 ? -value : value;
         }
 

@@ -64,6 +64,7 @@ public class IceSlot : MonoBehaviour {
                 if (Item.Trans.localPosition.y < -ItemHeight)
                 {
                     Item.MoveToLast();
+                    break;
                 }
             }
             if (speed > StopSpeed)
@@ -78,7 +79,7 @@ public class IceSlot : MonoBehaviour {
                 if (Item.Id == stopIdx)
                 {
                     Vector3 p = Item.Trans.localPosition;
-                    float sp = StopSpeed * 0.2f;
+                    float sp = StopSpeed;
                     if (p.y <= sp && p.y >= -sp)
                     {
                         p.y = 0;
