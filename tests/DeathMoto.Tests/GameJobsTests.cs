@@ -103,6 +103,7 @@ public class GameJobsTests : GameTest
     public void Coins_ahead_are_picked_up_for_five_gold_with_the_coin_effect()
     {
         Ride();
+        GameScene.Instance.ClearRoadItem();
         Item coin = Item.CreateInstance(0, Moto.position + new Vector3(0, 0, 10));
         GameScene.Instance.list_items.Add(coin);
         int gold = LocalDB.gold;

@@ -17,13 +17,13 @@ public class LibraryTests : GameTest
         public void Dispose() { disposed = true; }
     }
 
-    /// <summary>Frames go by, with real time for the network to answer, until done or the count runs out.</summary>
+    /// <summary>Frames go by in real time, so that the network can answer, until done or the count runs out.</summary>
     private static void Pump(Func<bool> done, int frames = 300)
     {
         for (int i = 0; i < frames && !done(); i++)
         {
             Host.Frames(1);
-            Thread.Sleep(5);
+            Thread.Sleep(33);
         }
     }
 
@@ -214,7 +214,7 @@ public class LibraryTests : GameTest
         {
             bool done = false;
             int stop = slot.StartRoll(-1, () => done = true, chosen);
-            Pump(() => done, 3000);
+            for (int i = 0; i < 3000 && !done; i++) Host.Frames(1);
             Assert.True(done);
             Assert.Equal(chosen < 0 ? 4 : 3, stop);
             Assert.Equal(0f, slot.Items[stop].localPosition.y, 3);
