@@ -24,6 +24,7 @@ public class GameJobsTests : GameTest
         Do("wait 3");
         Assert.Equal(Game.ST_RUN, Game.Instance.state);
         Assert.NotEqual("0", Text(HUD + "TimeTxt"));
+        Assert.True(Get<AudioSource>("/SoundManager/Music/bgm").isPlaying);
     }
 
     [Fact]
@@ -39,6 +40,7 @@ public class GameJobsTests : GameTest
         Do("hold", "wait 4");
         Assert.Equal(Global.MAX_CAR_SPEED[0], Speed);
         Assert.Equal("120", Text(HUD + "SpeedTxtHundred") + Text(HUD + "SpeedTxtTens") + Text(HUD + "SpeedTxtUnits"));
+        Assert.Equal(90 - 120 * Global.SPEED_RATE[0] + 360, GameObject.Find(HUD + "Pointer").transform.eulerAngles.z, 1);
         Assert.True(Get<AudioSource>("/SoundManager/Sound/run").isPlaying);
         Do("release", "wait 4");
         Assert.Equal(Global.START_CAR_SPEED.z, Speed);

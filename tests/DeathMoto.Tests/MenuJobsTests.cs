@@ -58,9 +58,12 @@ public class MenuJobsTests : GameTest
         Do("tap option", "set Checkbox false");
         Assert.False(LocalDB.isGravitySensor);
         Assert.True(Get<UICheckbox>(MAIN + "OptionDlg/DragPanel/Button").isChecked);
-        Do("set Button false");
+        Do("set Checkbox true");
         Assert.True(LocalDB.isGravitySensor);
-        Assert.True(Get<UICheckbox>(MAIN + "OptionDlg/DragPanel/ItemLayer/GravitySensor/Checkbox").isChecked);
+        Assert.False(Get<UICheckbox>(MAIN + "OptionDlg/DragPanel/Button").isChecked);
+        Do("set Button true");
+        Assert.False(LocalDB.isGravitySensor);
+        Assert.False(Get<UICheckbox>(MAIN + "OptionDlg/DragPanel/ItemLayer/GravitySensor/Checkbox").isChecked);
         Do("set GravitySensor 0.5", "set SoundVolume 0.3", "set MusicVolume 0");
         Assert.Equal(0.2f, Game.grativitySensorScale, 4);
         Assert.Equal(0.3f, LocalDB.soundVolume);

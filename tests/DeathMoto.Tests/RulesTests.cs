@@ -142,6 +142,7 @@ public class RulesTests : GameTest
         Assert.Equal(2, GameUI.instance.life);
         Do("tilt 1", "wait 1", "tilt 0");
         Assert.Equal(1, GameUI.instance.life);
+        Assert.Equal(1f, GameObject.Find(HUD + "Life").transform.localScale.x);
         Assert.False(Shown(DLG + "DlgOver"));
         Do("wait 3");
         Assert.Equal(Game.ST_RUN, Game.Instance.state);
