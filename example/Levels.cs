@@ -68,6 +68,14 @@ public static class Levels
         return Add<T>(parent, name);
     }
 
+    private static Transform Dialog<T>(Transform parent, string name, string text, params string[] buttons) where T : Component
+    {
+        Transform t = Script<T>(parent, name).transform;
+        Label(t, "Text", text);
+        foreach (string button in buttons) Button(t, button);
+        return t;
+    }
+
     private static void Receiver(Component widget, GameObject receiver, string function)
     {
         if (widget is UISlider) { ((UISlider)widget).eventReceiver = receiver; ((UISlider)widget).functionName = function; }
@@ -212,31 +220,13 @@ public static class Levels
         Transform popup = Node(UICameraAnchor("Popup", false, true), "PopupUI").transform;
         Add<UISprite>(popup, "Background");
         Label(Script<Loading>(popup, "Loading").transform, "Num");
-        Transform quit = Script<QuitDlg>(popup, "QuitDlg").transform;
-        Label(quit, "Text", "Quit the game?");
-        foreach (string name in new[] { "confirmBtn", "noBtn", "yesBtn", "moreBtn" }) Button(quit, name);
-        Transform notEnough = Script<NotEnoughGoldDlg>(popup, "NotEnoughGoldDlg").transform;
-        Label(notEnough, "Text", "Not enough gold, short by");
-        Label(notEnough, "shortGold");
-        Button(notEnough, "confirmBtn");
-        Button(notEnough, "cancelBtn");
-        Transform notBought = Script<NotEnoughGoldDlg>(popup, "CarNotBuyDlg").transform;
-        Label(notBought, "Text", "Buy this moto first");
-        Button(notBought, "confirmBtn");
-        Transform confirm = Script<ReinforcedConfirmedDlg>(popup, "ReinforcedConfirmedDlg").transform;
-        Label(confirm, "Text", "Reinforce this moto?");
-        Button(confirm, "confirmBtn");
-        Button(confirm, "cancelBtn");
-        Transform had = Script<NotEnoughGoldDlg>(popup, "HadReinforcedDlg").transform;
-        Label(had, "Text", "Fully reinforced");
-        Button(had, "confirmBtn");
-        Transform rate = Script<RateDlg>(popup, "RateDlg").transform;
-        Label(rate, "Text", "Rate Death Moto?");
-        Button(rate, "confirmBtn");
-        Button(rate, "cancelBtn");
-        Transform free = Script<FreeGoldDlg>(popup, "FreeGoldDlg").transform;
-        Label(free, "coinNum");
-        Button(free, "yesBtn");
+        Dialog<QuitDlg>(popup, "QuitDlg", "Quit the game?", "confirmBtn", "noBtn", "yesBtn", "moreBtn");
+        Label(Dialog<NotEnoughGoldDlg>(popup, "NotEnoughGoldDlg", "Not enough gold, short by", "confirmBtn", "cancelBtn"), "shortGold");
+        Dialog<NotEnoughGoldDlg>(popup, "CarNotBuyDlg", "Buy this moto first", "confirmBtn");
+        Dialog<ReinforcedConfirmedDlg>(popup, "ReinforcedConfirmedDlg", "Reinforce this moto?", "confirmBtn", "cancelBtn");
+        Dialog<NotEnoughGoldDlg>(popup, "HadReinforcedDlg", "Fully reinforced", "confirmBtn");
+        Dialog<RateDlg>(popup, "RateDlg", "Rate Death Moto?", "confirmBtn", "cancelBtn");
+        Label(Dialog<FreeGoldDlg>(popup, "FreeGoldDlg", "Free gold", "yesBtn"), "coinNum");
 
         Transform motos = Node(null, "ShowMotos").transform;
         Transform container2 = Node(motos, "ShowMotosContainer").transform;
