@@ -106,7 +106,7 @@ namespace UnityEngine
         internal static void ResetLoads() { loads.Clear(); }
     }
 
-    public enum KeyCode { None, Escape, Home, Menu, Return, Space }
+    public enum KeyCode { None, Escape, Home, Menu }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
@@ -125,14 +125,12 @@ namespace UnityEngine
         public static Vector3 acceleration;
         private static Touch[] _touches = new Touch[0];
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static bool mouseDown, mouseUp, mouseHeld;
+        private static bool mouseDown, mouseUp;
 
         public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
-        public static int touchCount { get { return _touches.Length; } }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
-        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
 
         /// <summary>A key pressed: down for the next frame.</summary>
         public static void PressKey(KeyCode key) { keysDown.Add(key); }
@@ -142,7 +140,7 @@ namespace UnityEngine
         {
             _touches = new[] { new Touch { position = position, phase = TouchPhase.Began, deltaTime = Time.deltaTime } };
             mousePosition = position;
-            mouseDown = mouseHeld = true;
+            mouseDown = true;
         }
 
         public static void MoveTouch(Vector2 position)
@@ -159,7 +157,6 @@ namespace UnityEngine
             if (_touches.Length == 0) return;
             _touches[0].phase = TouchPhase.Ended;
             mouseUp = true;
-            mouseHeld = false;
         }
 
         internal static void EndFrame()
@@ -177,7 +174,7 @@ namespace UnityEngine
         {
             _touches = new Touch[0];
             keysDown.Clear();
-            mouseDown = mouseUp = mouseHeld = false;
+            mouseDown = mouseUp = false;
             acceleration = Vector3.zero;
         }
     }
@@ -218,7 +215,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { DeleteKey(key); Data.floats[key] = value; }
         public static void SetString(string key, string value) { DeleteKey(key); Data.strings[key] = value; }
 
-        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key); }
         public static void DeleteAll() { store = new Store(); }
         public static void Save() { File.WriteAllText(file, JsonSerializer.Serialize(Data)); }

@@ -75,13 +75,11 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public float drag;
-        public Vector3 velocity;
         /// <summary>The forces and torques asked for; nothing simulates them.</summary>
         public readonly List<Vector3> forces = new List<Vector3>();
         public readonly List<Vector3> torques = new List<Vector3>();
 
         public void AddRelativeForce(Vector3 force) { forces.Add(transform.rotation * force); }
-        public void AddForce(Vector3 force) { forces.Add(force); }
         public void AddTorque(Vector3 torque) { torques.Add(torque); }
     }
 
@@ -150,7 +148,6 @@ namespace UnityEngine
 
         public Material(Shader shader) { this.shader = shader; }
         public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
-        public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
     }
 
     public class TextAsset : Object

@@ -340,7 +340,6 @@ namespace UnityEngine
     {
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -352,9 +351,6 @@ namespace UnityEngine
             }
             return PlayerLoop.StartRoutine(this, routine);
         }
-        public void StopAllCoroutines() { PlayerLoop.routines.RemoveAll(r => ReferenceEquals(r.owner, this)); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class Transform : Component, IEnumerable
