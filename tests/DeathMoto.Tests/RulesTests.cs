@@ -159,25 +159,27 @@ public class RulesTests : GameTest
         return item;
     }
 
+    /// <summary>The moto rides between the lanes, where no item that the road makes can reach it.</summary>
     [Fact]
     public void Items_magnet_pulls_coins_for_a_while_invincibility_ignores_crashes_and_life_is_capped()
     {
         LocalDB.reinforcedCarLife(0, 1);
         Ride();
         GameScene.Instance.ClearRoadItem();
-        Drop(1, 0, 8);
+        Moto.position = new Vector3(2, Moto.position.y, Moto.position.z);
+        Drop(1, 2, 8);
         Do("wait 0.3");
         Assert.True(Global.isShowMagnet);
         Assert.True(Shown(HUD + "IconMagnet"));
         int gold = LocalDB.gold;
-        Item coin = Drop(0, 4, 25);
+        Item coin = Drop(0, 6, 25);
         Do("wait 1");
         Assert.Equal(gold + 5, LocalDB.gold);
         Assert.DoesNotContain(coin, GameScene.Instance.list_items);
         Do("wait 16");
         Assert.False(Global.isShowMagnet);
 
-        Drop(2, 0, 8);
+        Drop(2, 2, 8);
         Do("wait 0.3");
         Assert.Equal("iPhone/AlphaBlend_Color", GameObject.Find("mycar").renderer.sharedMaterials[0].shader.name);
         PoliceCar police = Game.Instance.police;
@@ -192,10 +194,10 @@ public class RulesTests : GameTest
         Assert.Equal("iPhone/SolidTexture", GameObject.Find("mycar").renderer.sharedMaterials[0].shader.name);
 
         Game.Instance.carLife = 1;
-        Drop(3, 0, 8);
+        Drop(3, 2, 8);
         Do("wait 0.3");
         Assert.Equal(2, GameUI.instance.life);
-        Drop(3, 0, 8);
+        Drop(3, 2, 8);
         Do("wait 0.3");
         Assert.Equal(2, GameUI.instance.life);
     }
