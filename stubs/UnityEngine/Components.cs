@@ -30,12 +30,9 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material[] sharedMaterials = new Material[0];
         /// <summary>The mesh's own bounds, around the object's origin, in local units.</summary>
         public Bounds meshBounds = new Bounds(Vector3.zero, Vector3.one);
-
-        public Material material { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } }
 
         public virtual Bounds bounds
         {

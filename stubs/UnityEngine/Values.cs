@@ -146,11 +146,6 @@ namespace UnityEngine
             return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
         }
 
-        public bool Contains(Vector3 p)
-        {
-            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        }
-
         public void Encapsulate(Vector3 p)
         {
             Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);

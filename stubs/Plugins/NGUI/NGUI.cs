@@ -14,10 +14,7 @@ public class UILabel : UIWidget
     public string text = string.Empty;
 }
 
-public class UISprite : UIWidget
-{
-    public string spriteName;
-}
+public class UISprite : UIWidget { }
 
 /// <summary>eventReceiver and functionName: the message that a change sends in the scene.</summary>
 public class UISlider : MonoBehaviour
