@@ -1,5 +1,7 @@
-// The host program: loads "Menu" and reads one command a line (typed, piped or from a file) until quit.
+// The host program: loads "Menu" and reads one command a line (typed, piped or from a file) until quit,
+// or until the game asks the player to quit (Application.Quit), as a phone closes the game there.
 using System;
+using UnityEngine;
 
 public static class Program
 {
@@ -12,6 +14,7 @@ public static class Program
             string output = Host.Run(line);
             if (output == null) break;
             Console.Write(output);
+            if (Application.quitRequested) break;
         }
     }
 }

@@ -121,8 +121,15 @@ public class MenuJobsTests : GameTest
         Assert.Contains(logs, l => l.Contains("ShowMoreGame"));
         Assert.Equal(new[] { STORE }, Application.openedURLs);
         Assert.False(Application.quitRequested);
-        Do("key Escape", "wait 0.5", "tap yesBtn");
+        System.IO.TextReader input = Console.In;
+        System.IO.TextWriter output = Console.Out;
+        var screen = new System.IO.StringWriter();
+        Console.SetIn(new System.IO.StringReader("key Escape\nwait 1\ntap yesBtn\nshow\n"));
+        Console.SetOut(screen);
+        try { Program.Main(); }
+        finally { Console.SetIn(input); Console.SetOut(output); }
         Assert.True(Application.quitRequested);
+        Assert.Equal(string.Empty, screen.ToString());
     }
 
     [Fact]
