@@ -179,7 +179,7 @@ public class LibraryTests : GameTest
                 open.GenerateTouchLine();
                 Host.Frames(1);
             }
-            if (!straight) Assert.False(open.IsLinesClosed());
+            Assert.False(open.IsLinesClosed());
             Assert.Equal(straight ? 1 : 2, open.lineRenderList[open.lineRenderList.Count - 1].transform.parent.GetComponentsInChildren<LineRenderer>().Length);
         }
 
@@ -198,7 +198,7 @@ public class LibraryTests : GameTest
         numeric.DrawNumeric(305, score, NumericType.ITEM_NUMBER_GRAY);
         Transform[] digits = score.GetComponentsInChildren<Transform>().Where(t => t != score.transform).ToArray();
         Assert.Equal(new[] { "d3(Clone)", "d0(Clone)", "d5(Clone)" }, digits.Select(t => t.name));
-        Assert.True(digits[0].localPosition.x < digits[1].localPosition.x && digits[1].localPosition.x < digits[2].localPosition.x);
+        Assert.Equal(new[] { 0f, 1f, 2f }, digits.Select(t => t.localPosition.x / t.localScale.x));
     }
 
     [Fact]
@@ -207,16 +207,15 @@ public class LibraryTests : GameTest
         IceSlot slot = new GameObject("Reel").AddComponent<IceSlot>();
         slot.Items = Enumerable.Range(0, 5).Select(i => { GameObject g = new GameObject("Item" + i); g.transform.parent = slot.transform; return g.transform; }).ToArray();
         slot.ItemHeight = 100;
-        slot.Duration = 2;
         slot.Rates = new[] { 0f, 0f, 0f, 0f, 1f };
         Host.Frames(1);
-        foreach (int chosen in new[] { 3, -1 })
+        foreach (int chosen in new[] { 0, 1, 2, 3, 4, -1 })
         {
-            bool done = false;
-            int stop = slot.StartRoll(-1, () => done = true, chosen);
-            for (int i = 0; i < 3000 && !done; i++) Host.Frames(1);
-            Assert.True(done);
-            Assert.Equal(chosen < 0 ? 4 : 3, stop);
+            int done = 0;
+            int stop = slot.StartRoll(-1, () => done++, chosen);
+            Host.Frames(30 * 10);
+            Assert.Equal(1, done);
+            Assert.Equal(chosen < 0 ? 4 : chosen, stop);
             Assert.Equal(0f, slot.Items[stop].localPosition.y, 3);
         }
     }

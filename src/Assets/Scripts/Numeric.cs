@@ -153,7 +153,7 @@ public class Numeric {
 			
 			float x = obj.transform.localScale.x;
 			
-			_positionX += (x * i );
+			_positionX = (x * i );
 			
 			obj.transform.localPosition = new Vector3 (_positionX, _positionY, _positionZ);
 			

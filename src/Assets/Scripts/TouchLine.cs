@@ -307,6 +307,7 @@ public class TouchLine
 			
 				}
 
+				lineRenderList.Clear ();
 			
 
 		}

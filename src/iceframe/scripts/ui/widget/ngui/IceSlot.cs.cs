@@ -92,7 +92,7 @@ public class IceSlot : MonoBehaviour {
                             onComplete();
                         }
                     }
-                    speed -= sp;
+                    speed = sp;
                 }
                 else
                 {
