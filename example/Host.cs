@@ -177,11 +177,25 @@ public static class Host
         StringBuilder sb = new StringBuilder();
         sb.AppendLine("--- " + Application.loadedLevelName + " at " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + " s ---");
         foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
-            sb.AppendLine(Path(label.transform) + ": " + label.text);
+            if (InClip(label.transform)) sb.AppendLine(Path(label.transform) + ": " + label.text);
         sb.Append("buttons:");
         foreach (UIButton button in UnityEngine.Object.FindObjectsOfType(typeof(UIButton)))
             if (button.GetComponent<BoxCollider>().enabled) sb.Append(" " + button.name);
         sb.AppendLine();
         return sb.ToString();
+    }
+
+    /// <summary>False for a label that a clipping panel above it cuts off, as a list's rows scrolled out of view
+    /// (a row hangs below its point, so one on the clip's bottom edge lies outside).</summary>
+    private static bool InClip(Transform t)
+    {
+        for (Transform p = t.parent; p != null; p = p.parent)
+        {
+            UIPanel panel = p.GetComponent<UIPanel>();
+            if (panel == null || panel.clipRange.w == 0) continue;
+            float x = t.position.x - p.position.x - panel.clipRange.x, y = t.position.y - p.position.y - panel.clipRange.y;
+            return Math.Abs(x) <= panel.clipRange.z / 2 && y <= panel.clipRange.w / 2 && y > -panel.clipRange.w / 2;
+        }
+        return true;
     }
 }

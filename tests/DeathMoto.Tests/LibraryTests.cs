@@ -223,7 +223,7 @@ public class LibraryTests : GameTest
     [Fact]
     public void IceScrollPanel_scrolls_the_ranks_with_momentum_and_springs_back_at_the_start()
     {
-        for (int i = 0; i < 20; i++) LocalDB.addScore("P" + i, i, "00:01");
+        for (int i = 0; i < 3; i++) LocalDB.addScore("P" + i, i, "00:01");
         Launch();
         Do("tap rank", "wait 0.5");
         Transform layer = GameObject.Find(MAIN + "RankDlg/DragPanel/ItemLayer").transform;
@@ -231,8 +231,10 @@ public class LibraryTests : GameTest
         Do("drag DragPanel 150");
         float released = layer.position.y;
         Assert.True(released > start + 100);
-        Do("wait 1");
+        Do("wait 0.3");
         Assert.True(layer.position.y > released);
+        Do("wait 2");
+        Assert.Equal(start, layer.position.y, 2);
         Do("drag DragPanel -900", "wait 2");
         Assert.Equal(start, layer.position.y, 2);
     }

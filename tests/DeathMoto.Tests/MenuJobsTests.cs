@@ -47,6 +47,13 @@ public class MenuJobsTests : GameTest
         Assert.Equal(new[] { "1", "P24", "240", "00:14" }, new[] { "idx", "namefield", "score", "time" }.Select(f => Text(item + "0/" + f)));
         Assert.Equal("20", Text(item + "19/idx"));
         Assert.Equal("50", Text(item + "19/score"));
+        Transform panel = GameObject.Find(MAIN + "RankDlg/DragPanel").transform;
+        Vector4 clip = panel.GetComponent<UIPanel>().clipRange;
+        Func<int, float> y = i => GameObject.Find(item + i).transform.position.y - panel.position.y - clip.y;
+        Assert.Equal(clip.w / 2, y(0), 2);
+        Do("drag DragPanel 300", "wait 2");
+        Assert.InRange(y(19), -clip.w / 2, clip.w / 2);
+        Assert.Equal(clip.w / 2, y(12), 2);
         Do("tap backBtn");
         Assert.True(Shown(MAIN + "MainDlg"));
     }
