@@ -171,7 +171,7 @@ public static class Host
         return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
     }
 
-    /// <summary>The screen as text: each active label with its path and text, then the active buttons.</summary>
+    /// <summary>The screen as text: each active label in view with its path and text, then the active buttons.</summary>
     public static string Show()
     {
         StringBuilder sb = new StringBuilder();

@@ -159,7 +159,7 @@ public static class Levels
         drag.AddComponent<BoxCollider>().size = new Vector3(600, 400, 10);
         IceScrollPanel scroll = drag.AddComponent<IceScrollPanel>();
         IceItemContainer items = Script<IceItemContainer>(drag.transform, "ItemLayer");
-        items.transform.localPosition = new Vector3(0, 400 / 2f, 0); // the list's top at the clip's top edge
+        items.transform.localPosition = new Vector3(0, drag.GetComponent<UIPanel>().clipRange.w / 2, 0); // the list's top at the clip's top edge
         scroll.ScrollContent = items.transform;
         scroll.mouseEnabled = true;
         for (int i = 0; i < 20; i++)

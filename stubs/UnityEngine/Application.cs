@@ -16,7 +16,7 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
         public static string dataPath = AppContext.BaseDirectory.TrimEnd('/');
         public static string loadedLevelName;
-        /// <summary>What OpenURL and Quit were asked, in order.</summary>
+        /// <summary>What OpenURL was asked, in order.</summary>
         public static readonly List<string> openedURLs = new List<string>();
         public static bool quitRequested;
 

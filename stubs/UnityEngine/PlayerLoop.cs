@@ -134,7 +134,6 @@ namespace UnityEngine
             if (m == null) return;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Length == 0 ? null : new object[] { arg };
-            if (ps.Length > 1) return;
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }

@@ -10,10 +10,11 @@ public sealed class Global
     #region 摩托 (5 辆)
     public static readonly string[] MOTO_NAME = { "Ghost", "Viper", "Reaper", "Fury", "Death" };
     // 价格存为 实价 - SelectCarDlg.PRICE_OFFSET，读取时加回
-    public static readonly int[] CAR_PRICE = { 0 - 6490518, 2000 - 6490518, 5000 - 6490518, 10000 - 6490518, 20000 - 6490518 };
-    public static readonly int[] CAR_RENIFORCE_LIFE_PRICE = { 500 - 6490518, 800 - 6490518, 1200 - 6490518, 1600 - 6490518, 2000 - 6490518 };
-    public static readonly int[] CAR_RENIFORCE_SPEED_PRICE = { 500 - 6490518, 800 - 6490518, 1200 - 6490518, 1600 - 6490518, 2000 - 6490518 };
-    public static readonly int[] CAR_RENIFORCE_SCORE_PRICE = { 600 - 6490518, 900 - 6490518, 1300 - 6490518, 1700 - 6490518, 2100 - 6490518 };
+    private const int PRICE_OFFSET = 6490518;
+    public static readonly int[] CAR_PRICE = { 0 - PRICE_OFFSET, 2000 - PRICE_OFFSET, 5000 - PRICE_OFFSET, 10000 - PRICE_OFFSET, 20000 - PRICE_OFFSET };
+    public static readonly int[] CAR_RENIFORCE_LIFE_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
+    public static readonly int[] CAR_RENIFORCE_SPEED_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
+    public static readonly int[] CAR_RENIFORCE_SCORE_PRICE = { 600 - PRICE_OFFSET, 900 - PRICE_OFFSET, 1300 - PRICE_OFFSET, 1700 - PRICE_OFFSET, 2100 - PRICE_OFFSET };
 
     // 生命：基础 + 最多强化，不超过 5 格
     public static readonly int[] CAR_LIFE = { 1, 2, 2, 3, 3 };
