@@ -67,7 +67,7 @@ public class GameUI : MonoBehaviour {
         {
             _highScoreLabel.text = "0";
         }else{
-            _highScoreLabel.text = Convert.ToString(rankObjs[rankObjs.Count-1].score);
+            _highScoreLabel.text = Convert.ToString(rankObjs[0].score);
         }
 
 		_scoreTimes = t.FindChild("ScoreTimes").GetComponent<UILabel>();
@@ -92,10 +92,11 @@ public class GameUI : MonoBehaviour {
     
     public void ShowAchievementCue() {
          _achievementSign.gameObject.SetActiveRecursively(true);
+         _achievementSignLabel.alpha = 1;
          _achievementSign.localPosition = new Vector3(0, 1000, 0);
          Go.to(_achievementSign, 0.6f, new GoTweenConfig().localPosition(new Vector3(0, 0,0)).setEaseType(GoEaseType.BounceOut).onComplete((c) => {
               /*打开关闭，隐藏*/
-              Go.to(_achievementSign,1f, new GoTweenConfig().floatProp("alpha", 0f).onComplete ((cc) => {
+              Go.to(_achievementSignLabel,1f, new GoTweenConfig().floatProp("alpha", 0f).onComplete ((cc) => {
                    _achievementSign.gameObject.SetActiveRecursively(false);
                    _achievementSign.localPosition = new Vector3(0, 1000, 0);
               }));  

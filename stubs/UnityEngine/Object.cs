@@ -341,6 +341,7 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
+        public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Exists(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -65,6 +65,8 @@ public class GameJobsTests : GameTest
         Do("wait 4.5");
         Assert.Equal(Global.START_CAR_SPEED.z, Speed);
         Assert.Equal(string.Empty, Host.Run("tap BtnBrake"));
+        Do("wait 0.5");
+        Assert.True(Speed < Global.START_CAR_SPEED.z * 0.5f);
     }
 
     [Fact]
@@ -132,6 +134,8 @@ public class GameJobsTests : GameTest
         Do("wait 0.5");
         Assert.True(Shown(HUD + "AchievementCue"));
         Assert.Equal("1000", Text(HUD + "AchievementCue/meter"));
+        Do("wait 1");
+        Assert.InRange(Get<UILabel>(HUD + "AchievementCue/meter").alpha, 0.01f, 0.99f);
         Assert.Equal(1, LocalDB.achievementsStatusList.Find(a => a.name == "1000meter").status);
         Assert.Matches(@"^00:\d\d\.\d\d$", Text(HUD + "TimeTxt"));
     }

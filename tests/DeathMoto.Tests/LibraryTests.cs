@@ -106,8 +106,13 @@ public class LibraryTests : GameTest
 
         FileUtil.CreateFile("a.txt", null, "file://" + dir + "/");
         Assert.Equal("alpha", File.ReadAllText(target));
+        Assert.Equal("alpha", FileUtil.ReadFile("a.txt"));
         Assert.Equal("beta", FileUtil.ReadFile("b.txt", "jar:file://" + apk + "!/assets/"));
         FileUtil.DeleteFile("a.txt", Application.persistentDataPath + "/");
+        Assert.False(File.Exists(target));
+        FileUtil.CreateFile("a.txt", "gamma");
+        Assert.Equal("gamma", File.ReadAllText(target));
+        FileUtil.DeleteFile("a.txt");
         Assert.False(File.Exists(target));
         Assert.StartsWith("jar:file://", FileUtil.DEFAULT_PATH);
     }

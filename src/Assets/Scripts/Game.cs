@@ -272,7 +272,7 @@ public class Game : MonoBehaviour {
 		case SPEED_STATE.BRAKE:
 			//刹车到0.3倍，3.5秒后恢复到正常速度
 			if(_moveSpeed.z < Global.START_CAR_SPEED.z * 0.3) {
-				Invoke ("ResetSpeed", 3.5f);
+				if (!IsInvoking ("ResetSpeed")) Invoke ("ResetSpeed", 3.5f);
 			} else {
 				moveSpeed -= moveAcc * Time.deltaTime * 4;
 			}

@@ -26,6 +26,7 @@ namespace IceEngine.Utils
             string targetDir = Application.persistentDataPath + "/";  // 可读写目录
             if (!File.Exists(targetDir + name))
             {
+                if (content != null) { File.WriteAllText(targetDir + name, content, Encoding.Default); return; }
                 WWW webplayerFile = new WWW(path + name);
                 while (!webplayerFile.isDone) { }
                 if (!string.IsNullOrEmpty(webplayerFile.error))
@@ -52,12 +53,12 @@ namespace IceEngine.Utils
                 }
                 return Encoding.Default.GetString(webplayerFile.bytes);
             }
-            return null;
+            return File.ReadAllText(targetDir + name, Encoding.Default);
         }
 
         public static void DeleteFile(string name, string path = null)
         {
-            path = (path == null ? DEFAULT_PATH : path);
+            path = (path == null ? Application.persistentDataPath + "/" : path);
             File.Delete(path + name);
         }
 
