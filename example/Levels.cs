@@ -190,7 +190,7 @@ public static class Levels
         foreach (string bar in new[] { "life", "speed", "score" })
         {
             Transform container = Node(lifePan, bar + "ItemContainer").transform;
-            for (int i = 0; i < (bar == "score" ? Global.MAX_REINFORCED_SCORE_MUTIPLE : 5); i++)
+            for (int i = 0; i < (bar == "score" ? Global.MAX_REINFORCED_SCORE_MULTIPLE : 5); i++)
             {
                 Transform slot = Node(container, "slot" + i).transform;
                 Add<UISprite>(slot, "gray");

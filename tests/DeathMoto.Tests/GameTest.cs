@@ -29,7 +29,7 @@ public abstract class GameTest
         ((IList)typeof(Car).GetField("activeCars", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Facade.Instance.RemoveMediator(UIMediator.NAME);
         Facade.Instance.RemoveMediator(GameMediator.NAME);
-        Game.grativitySensorScale = 1;
+        Game.gravitySensorScale = 1;
         Application.openedURLs.Clear();
         Application.quitRequested = false;
         logs.Clear();

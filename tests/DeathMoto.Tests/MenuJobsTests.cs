@@ -72,7 +72,7 @@ public class MenuJobsTests : GameTest
         Assert.False(LocalDB.isGravitySensor);
         Assert.False(Get<UICheckbox>(MAIN + "OptionDlg/DragPanel/ItemLayer/GravitySensor/Checkbox").isChecked);
         Do("set GravitySensor 0.5", "set SoundVolume 0.3", "set MusicVolume 0");
-        Assert.Equal(0.2f, Game.grativitySensorScale, 4);
+        Assert.Equal(0.2f, Game.gravitySensorScale, 4);
         Assert.Equal(0.3f, LocalDB.soundVolume);
         Assert.Equal(0f, LocalDB.musicVolume);
         Assert.Equal(0.3f, Get<AudioSource>("/SoundManager/Sound/click").volume);

@@ -24,7 +24,7 @@ public class Game : MonoBehaviour {
 	const int LEFT = 1;
 	const int RIGHT = 2;
 
-	public const float MAX_GRATIVITY_SENSOR_SCALE = 0.4f;
+	public const float MAX_GRAVITY_SENSOR_SCALE = 0.4f;
 	
 	static GameObject mycar;			// 对象我的车
 	public static Transform mycar_transform;	// 我的车信息
@@ -51,7 +51,7 @@ public class Game : MonoBehaviour {
 	private float speed_after_collide;		// 碰撞的车辆速度
 	private float game_start_time;			// 游戏开始时间
 
-	public static float grativitySensorScale = 1;		//重力灵敏度
+	public static float gravitySensorScale = 1;		//重力灵敏度
 
 	private float last_magnetic_time;		// 上次发生磁铁事件
 	private float last_god_time;			// 上次发生无敌事件
@@ -154,7 +154,7 @@ public class Game : MonoBehaviour {
 
 			}
 		} else {
-			x = -Input.acceleration.y * grativitySensorScale;
+			x = -Input.acceleration.y * gravitySensorScale;
 
 			
 			bool find = false;
@@ -464,7 +464,7 @@ public class Game : MonoBehaviour {
 					break;
 				case 1:	// 磁铁
 					last_magnetic_time = Time.time;
-					ui.ShowManget();
+					ui.ShowMagnet();
 					break;
 				case 2:	// 无敌
 					last_god_time = Time.time;

@@ -153,7 +153,7 @@ public class GameScene : MonoBehaviour {
     /// </summary>
     public void GenerateAllItems() {
         if (Time.time - lastGenItemTime > nextGenItemTime) {
-            nextGenItemTime = UnityEngine.Random.Range(Global.GENERATE_ITEM_TIMESETP[0], Global.GENERATE_ITEM_TIMESETP[1]);
+            nextGenItemTime = UnityEngine.Random.Range(Global.GENERATE_ITEM_TIMESTEP[0], Global.GENERATE_ITEM_TIMESTEP[1]);
             lastGenItemTime = Time.time;
 
             //计算要生成的物品的编号

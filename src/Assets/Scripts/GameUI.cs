@@ -124,9 +124,9 @@ public class GameUI : MonoBehaviour {
             _highScoreLabel.text = Convert.ToString(rankObjs[0].score);
         }
         Go.to(this, 2f, new GoTweenConfig().floatProp("speed", Global.START_CAR_SPEED.z));
-        int scoreMutil = Global.ORIGINAL_SCORE_MULTI_STEP_INT[LocalDB.selectCar] + LocalDB.reinforcedScore[LocalDB.selectCar];
-        Global.m_scoreMultiFactor = scoreMutil; //obtain the scoreFactor
-        scoreTimes = scoreMutil;
+        int scoreMulti = Global.ORIGINAL_SCORE_MULTI_STEP_INT[LocalDB.selectCar] + LocalDB.reinforcedScore[LocalDB.selectCar];
+        Global.m_scoreMultiFactor = scoreMulti; //obtain the scoreFactor
+        scoreTimes = scoreMulti;
     }
 
     public void StartGame() {
@@ -279,7 +279,7 @@ public class GameUI : MonoBehaviour {
 				break;
 		}
 	}
-	public void ShowManget() {
+	public void ShowMagnet() {
 		Transform trans = magnet.gameObject.transform;
 		Go.killAllTweensWithTarget(trans);
         magnet.MakePixelPerfect();

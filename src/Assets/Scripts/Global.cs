@@ -12,9 +12,9 @@ public sealed class Global
     // 价格存为 实价 - SelectCarDlg.PRICE_OFFSET，读取时加回
     private const int PRICE_OFFSET = 6490518;
     public static readonly int[] CAR_PRICE = { 0 - PRICE_OFFSET, 2000 - PRICE_OFFSET, 5000 - PRICE_OFFSET, 10000 - PRICE_OFFSET, 20000 - PRICE_OFFSET };
-    public static readonly int[] CAR_RENIFORCE_LIFE_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
-    public static readonly int[] CAR_RENIFORCE_SPEED_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
-    public static readonly int[] CAR_RENIFORCE_SCORE_PRICE = { 600 - PRICE_OFFSET, 900 - PRICE_OFFSET, 1300 - PRICE_OFFSET, 1700 - PRICE_OFFSET, 2100 - PRICE_OFFSET };
+    public static readonly int[] CAR_REINFORCE_LIFE_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
+    public static readonly int[] CAR_REINFORCE_SPEED_PRICE = { 500 - PRICE_OFFSET, 800 - PRICE_OFFSET, 1200 - PRICE_OFFSET, 1600 - PRICE_OFFSET, 2000 - PRICE_OFFSET };
+    public static readonly int[] CAR_REINFORCE_SCORE_PRICE = { 600 - PRICE_OFFSET, 900 - PRICE_OFFSET, 1300 - PRICE_OFFSET, 1700 - PRICE_OFFSET, 2100 - PRICE_OFFSET };
 
     // 生命：基础 + 最多强化，不超过 5 格
     public static readonly int[] CAR_LIFE = { 1, 2, 2, 3, 3 };
@@ -22,8 +22,8 @@ public sealed class Global
     // 速度格：基础 + 最多强化，不超过 5 格
     public static readonly int[] MAX_CAR_SPEED_INT = { 1, 2, 2, 3, 3 };
     public static readonly int[] EXTENDED_CAR_SPEED = { 2, 2, 3, 2, 2 };
-    // 分数倍率格：基础 + 最多强化，不超过 MAX_REINFORCED_SCORE_MUTIPLE 格
-    public const int MAX_REINFORCED_SCORE_MUTIPLE = 5;
+    // 分数倍率格：基础 + 最多强化，不超过 MAX_REINFORCED_SCORE_MULTIPLE 格
+    public const int MAX_REINFORCED_SCORE_MULTIPLE = 5;
     public static readonly int[] ORIGINAL_SCORE_MULTI_STEP_INT = { 1, 1, 2, 2, 3 };
     public static readonly int[] SCORE_MULTI_STEP_INT = { 2, 3, 2, 3, 2 };
 
@@ -44,7 +44,7 @@ public sealed class Global
     public static readonly string[] ITEM_NAME = { "Item/Coin", "Item/Magnet", "Item/Invincible", "Item/Life" };
     public static readonly int[] P_SIZE_ITEM = { 40, 3, 3, 3 };
     public static readonly float[] GENERATE_ITEM_RATE = { 0.7f, 0.8f, 0.9f, 1f };   // 累计概率
-    public static readonly float[] GENERATE_ITEM_TIMESETP = { 2f, 4f };
+    public static readonly float[] GENERATE_ITEM_TIMESTEP = { 2f, 4f };
     #endregion
 
     #region 电脑车 (类型 5 为警车)

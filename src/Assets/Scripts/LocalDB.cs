@@ -28,9 +28,9 @@ public sealed class LocalDB {
 	/// 车型解锁的状态
 	/// </summary>
 	private const string UNLOCK_CAR = "com.pelrevik.DeathMoto.unlockCar";
-	private const string REIFORCED_LIFE_CAR = "com.pelrevik.DeathMoto.reinforcedCarLife";
-	private const string REIFORCED_SPEED_CAR = "com.pelrevik.DeathMoto.reinforcedCarSpeed";
-	private const string REIFORCED_SCORE_CAR = "com.pelrevik.DeathMoto.reinforcedCarScore";
+	private const string REINFORCED_LIFE_CAR = "com.pelrevik.DeathMoto.reinforcedCarLife";
+	private const string REINFORCED_SPEED_CAR = "com.pelrevik.DeathMoto.reinforcedCarSpeed";
+	private const string REINFORCED_SCORE_CAR = "com.pelrevik.DeathMoto.reinforcedCarScore";
 	
 	/// <summary>
 	/// 金币数量
@@ -157,11 +157,11 @@ public sealed class LocalDB {
 		_selectCar = (((1 << _selectCar) & LocalDB.unlockCar) == 0) ? 0 : _selectCar;
 
 		for(int i = reinforcedLife.Length-1;i >= 0;i--)
-			reinforcedLife[i] = PlayerPrefs.GetInt (REIFORCED_LIFE_CAR+i, 0);
+			reinforcedLife[i] = PlayerPrefs.GetInt (REINFORCED_LIFE_CAR+i, 0);
 		for(int i = reinforcedSpeed.Length-1;i >= 0;i--)
-			reinforcedSpeed[i] = PlayerPrefs.GetInt (REIFORCED_SPEED_CAR+i, 0);
+			reinforcedSpeed[i] = PlayerPrefs.GetInt (REINFORCED_SPEED_CAR+i, 0);
 		for(int i = reinforcedScore.Length-1;i >= 0;i--)
-			reinforcedScore[i] = PlayerPrefs.GetInt (REIFORCED_SCORE_CAR+i, 0);
+			reinforcedScore[i] = PlayerPrefs.GetInt (REINFORCED_SCORE_CAR+i, 0);
 
 	}
 	
@@ -328,17 +328,17 @@ public sealed class LocalDB {
 	
 	public static void reinforcedCarLife(int idx, int level) {
 		reinforcedLife[idx] = level;
-		PlayerPrefs.SetInt (REIFORCED_LIFE_CAR+idx, level);
+		PlayerPrefs.SetInt (REINFORCED_LIFE_CAR+idx, level);
 	}
 	
 	public static void reinforcedCarSpeed(int idx, int level) {
 		reinforcedSpeed[idx] = level;
-		PlayerPrefs.SetInt (REIFORCED_SPEED_CAR+idx, level);
+		PlayerPrefs.SetInt (REINFORCED_SPEED_CAR+idx, level);
 	}
 	
 	public static void reinforcedCarScore(int idx, int level) {
 		reinforcedScore[idx] = level;
-		PlayerPrefs.SetInt (REIFORCED_SCORE_CAR+idx, level);
+		PlayerPrefs.SetInt (REINFORCED_SCORE_CAR+idx, level);
 	}
 	
 	public static int gold {

@@ -29,8 +29,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_big_black.Length; i++) {
 				
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 				list_number.Add (Num);
 				
 			}
@@ -40,8 +40,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_big_red.Length; i++) {
 				
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 				list_number.Add (Num);
 				
 			}
@@ -51,8 +51,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_dark_yellow.Length; i++) {
 				
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 				list_number.Add (Num);
 				
 			}
@@ -62,8 +62,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_light_yellow.Length; i++) {
 
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 					list_number.Add (Num);
 
 			}
@@ -74,8 +74,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_gray.Length; i++) {
 				
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 				list_number.Add (Num);
 				
 			}
@@ -86,8 +86,8 @@ public class Numeric {
 			
 			for (int i = 0; i < ItemList.Instance.list_number_green.Length; i++) {
 				
-				GameObject nunbergo = ItemList.Instance.GetNumericObj (_type, i);
-				GameObject Num = GameObject.Instantiate (nunbergo) as GameObject;
+				GameObject numberGo = ItemList.Instance.GetNumericObj (_type, i);
+				GameObject Num = GameObject.Instantiate (numberGo) as GameObject;
 				list_number.Add (Num);
 				
 			}
@@ -133,17 +133,17 @@ public class Numeric {
 
 			Debug.Log("_numCharArr============"+_numCharArr[i]);
 			
-			int _numCharArrConverNum = (int)_numCharArr [i];
+			int _numCharArrConvertNum = (int)_numCharArr [i];
 			
-			_numCharArrConverNum -= CHAR_VALUE_START;
+			_numCharArrConvertNum -= CHAR_VALUE_START;
 			
-			list_number [_numCharArrConverNum].SetActiveRecursively (true);
+			list_number [_numCharArrConvertNum].SetActiveRecursively (true);
 			
-			Vector3 _localScale = list_number [_numCharArrConverNum].transform.localScale;
+			Vector3 _localScale = list_number [_numCharArrConvertNum].transform.localScale;
 
-			Debug.Log("_localScale111==="+_localScale+"position=="+list_number [_numCharArrConverNum].transform.position);
+			Debug.Log("_localScale111==="+_localScale+"position=="+list_number [_numCharArrConvertNum].transform.position);
 
-			GameObject obj = list_number [_numCharArrConverNum];
+			GameObject obj = list_number [_numCharArrConvertNum];
 			
 			obj.transform.parent = _parent.transform;
 			

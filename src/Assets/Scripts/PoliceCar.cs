@@ -283,7 +283,7 @@ public class PoliceCar : Car
                         Speed = curSpeed * OVERTAKE_SCATOR;
                     }
                 }
-                CheckCollisition();
+                CheckCollision();
                 CurPos.z += Speed * Time.deltaTime;
                 transform.position = CurPos;
                 break;
@@ -301,7 +301,7 @@ public class PoliceCar : Car
                     {
                         state = ST_CHASE;
                     }
-                    CheckCollisition();
+                    CheckCollision();
                     CurPos.z += Speed * Time.deltaTime;
                     transform.position = CurPos;
                 }
@@ -342,7 +342,7 @@ public class PoliceCar : Car
     /// <summary>
     /// 检查碰撞
     /// </summary>
-    private void CheckCollisition()
+    private void CheckCollision()
     {
         foreach (Car item in activeCars)
         {

@@ -11,7 +11,7 @@ public class MainMenu : BaseUI {
 
 	private string[] btnNames = new string[]{"play","help","more","rank","option","achievement","title"};
 	private List<Transform> btns;
-	private int frameConter = 0;
+	private int frameCounter = 0;
 	private bool hasReachEnd = false;
 	private Transform playBtn;
 	
@@ -45,8 +45,8 @@ public class MainMenu : BaseUI {
 			TaltetixFacade.Instance.OnQuit();
 		}
 		
-		frameConter++;
-		if(frameConter%25 == 0) {
+		frameCounter++;
+		if(frameCounter%25 == 0) {
 			
 			if(hasReachEnd == true){
 				Go.to(playBtn, 0.5f, new GoTweenConfig().scale(1.05f, false));
@@ -68,7 +68,7 @@ public class MainMenu : BaseUI {
 		Facade.Instance.SendNotification(Notifications.SHOW_EXIT);
 	}
 	
-	/********MeidatorClient*********/
+	/********MediatorClient*********/
 	public override void Show() {
 		
 		IceTimer.Start(2f, 1, null, delegate {		

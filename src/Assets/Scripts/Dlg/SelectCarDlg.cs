@@ -24,7 +24,7 @@ public class SelectCarDlg : BaseUI
 	private UILabel scoreItemLabel;
 	private ShowCars cars;
 	private REINFORCED_KIND reinforcedKind = REINFORCED_KIND.LIFE;
-	private int frameConter = 0;
+	private int frameCounter = 0;
 	private bool hasReachEnd = false;
 
 	public enum REINFORCED_KIND
@@ -73,8 +73,8 @@ public class SelectCarDlg : BaseUI
 
 	public void Update()
 	{
-		frameConter++;
-		if (frameConter % 25 == 0) {
+		frameCounter++;
+		if (frameCounter % 25 == 0) {
 			if (hasReachEnd) {
 				Go.to(leftBtn, 0.5f, new GoTweenConfig().scale(1.05f));
 				Go.to(rightBtn, 0.5f, new GoTweenConfig().scale(1.05f));
@@ -154,9 +154,9 @@ public class SelectCarDlg : BaseUI
 				return;
 			}
 			
-			if (LocalDB.gold < Global.CAR_RENIFORCE_LIFE_PRICE[curIdx] + PRICE_OFFSET)
+			if (LocalDB.gold < Global.CAR_REINFORCE_LIFE_PRICE[curIdx] + PRICE_OFFSET)
 			{
-				_shortGold = Global.CAR_RENIFORCE_LIFE_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
+				_shortGold = Global.CAR_REINFORCE_LIFE_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
 				TaltetixFacade.Instance.SendNotification("showNotEnoughGold", gameObject);
 			}
 			else
@@ -180,9 +180,9 @@ public class SelectCarDlg : BaseUI
 				return;
 			}
 
-			if (LocalDB.gold < Global.CAR_RENIFORCE_SPEED_PRICE[curIdx] + PRICE_OFFSET)
+			if (LocalDB.gold < Global.CAR_REINFORCE_SPEED_PRICE[curIdx] + PRICE_OFFSET)
 			{
-				_shortGold = Global.CAR_RENIFORCE_SPEED_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
+				_shortGold = Global.CAR_REINFORCE_SPEED_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
 				TaltetixFacade.Instance.SendNotification("showNotEnoughGold", gameObject);
 			}
 			else
@@ -206,9 +206,9 @@ public class SelectCarDlg : BaseUI
 				return;
 			}
 				
-			if (LocalDB.gold < Global.CAR_RENIFORCE_SCORE_PRICE[curIdx] + PRICE_OFFSET)
+			if (LocalDB.gold < Global.CAR_REINFORCE_SCORE_PRICE[curIdx] + PRICE_OFFSET)
 			{
-				_shortGold = Global.CAR_RENIFORCE_SCORE_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
+				_shortGold = Global.CAR_REINFORCE_SCORE_PRICE[curIdx] + PRICE_OFFSET - LocalDB.gold;
 				TaltetixFacade.Instance.SendNotification("showNotEnoughGold", gameObject);
 			}
 			else
@@ -230,14 +230,14 @@ public class SelectCarDlg : BaseUI
 		}
 	}
 	
-	public void ReiforcedCar()
+	public void ReinforcedCar()
 	{
 		int idx = cars.idx;
 		int curLife = 0;
 		switch (reinforcedKind)
 		{
 		case REINFORCED_KIND.LIFE:
-			LocalDB.gold -= Global.CAR_RENIFORCE_LIFE_PRICE[idx] + PRICE_OFFSET;
+			LocalDB.gold -= Global.CAR_REINFORCE_LIFE_PRICE[idx] + PRICE_OFFSET;
 			curLife = LocalDB.reinforcedLife[idx] + 1;
 			if (curLife > Global.CAR_EXTENDED_LIFE[idx])
 			{
@@ -250,7 +250,7 @@ public class SelectCarDlg : BaseUI
 			selectIcon = idx;
 			break;
 		case REINFORCED_KIND.SPEED:
-			LocalDB.gold -= Global.CAR_RENIFORCE_SPEED_PRICE[idx] + PRICE_OFFSET;
+			LocalDB.gold -= Global.CAR_REINFORCE_SPEED_PRICE[idx] + PRICE_OFFSET;
 			curLife = LocalDB.reinforcedSpeed[idx] + 1;
 			if (curLife > Global.EXTENDED_CAR_SPEED[idx])
 			{
@@ -263,7 +263,7 @@ public class SelectCarDlg : BaseUI
 			selectIcon = idx;
 			break;
 		case REINFORCED_KIND.SCORE:
-			LocalDB.gold -= Global.CAR_RENIFORCE_SCORE_PRICE[idx] + PRICE_OFFSET;
+			LocalDB.gold -= Global.CAR_REINFORCE_SCORE_PRICE[idx] + PRICE_OFFSET;
 			curLife = LocalDB.reinforcedScore[idx] + 1;
 			if (curLife > Global.SCORE_MULTI_STEP_INT[idx])
 			{
@@ -418,7 +418,7 @@ public class SelectCarDlg : BaseUI
 			int curScore = LocalDB.reinforcedScore[value];
 			int maxScore = originalScore + Global.SCORE_MULTI_STEP_INT[value];
 			scoreItemLabel.text = (originalScore + curScore).ToString();
-			for (int i=0; i<Global.MAX_REINFORCED_SCORE_MUTIPLE; ++i)
+			for (int i=0; i<Global.MAX_REINFORCED_SCORE_MULTIPLE; ++i)
 			{
 				if (i < originalScore + curScore)
 				{

@@ -196,7 +196,7 @@ public class UIMediator : Mediator
 			hadReinforcedDlg.Show(data as GameObject);
 			break;
 		case "reinforcedCar":
-			selectCar.ReiforcedCar();
+			selectCar.ReinforcedCar();
 			break;
 		case "showExit":
 			quitDlg.Show(data as GameObject);
