@@ -523,7 +523,7 @@ public class Game : MonoBehaviour {
 
 		Global.m_distance += addition;
 		Global.maxNpcCarNum = 2 + (int)(Global.m_distance / 1000.0f);
-		Global.maxNpcCarNum = Global.maxNpcCarNum > Game.ST_COUNTDOWN ? Game.ST_COUNTDOWN : Global.maxNpcCarNum;
+		Global.maxNpcCarNum = Global.maxNpcCarNum > 10 ? 10 : Global.maxNpcCarNum;
 		ui.distance = (int)Global.m_distance;
 
 		Global.m_score += Global.m_scoreMultiFactor * addition;
@@ -567,7 +567,7 @@ public class Game : MonoBehaviour {
 
 	private void UpdateCar() {
 		Car.UpdateActiveCars(camera_transform.position.z - camera_car_init_distance);
-		if (Time.frameCount % ST_COUNTDOWN == 0) {
+		if (Time.frameCount % 10 == 0) {
 			police.Active();
 			NpcCar.GenerateNpcCars();
 		}

@@ -17,10 +17,10 @@ public class GameBox {
         int sec = now.Second;
         int nowSecond = (day * 24 + hour) * 60 * 60 + min * 60 + sec;//计算该年的第几秒
         if (day == LocalDB.lastGameDay) {//该日期与本地纪录相符
-            int GCTSecond = (nowSecond - LocalDB.gameStartSecond) / 60;//已经经过的分钟数
+            int passedMinutes = (nowSecond - LocalDB.gameStartSecond) / 60;//已经经过的分钟数
             int level = 0;
             for (int i = 0, len = spaceTimeData.Length; i < len; i++) {
-                if (GCTSecond >= spaceTimeData[i]) {
+                if (passedMinutes >= spaceTimeData[i]) {
                     level = i;//找到冷却级别
                 }
             }

@@ -117,12 +117,12 @@ public class MainMenu : BaseUI {
 	}
 	
 	/*tween*/
-	void showBtns(TWEEN_DIRECTION model, Transform trans) {
+	void showBtns(TWEEN_DIRECTION direction, Transform trans) {
 		Vector3 pos = new Vector3();
 		
 		pos = trans.localPosition;
 		Vector3 tempPos = pos;
-		if(model == TWEEN_DIRECTION.HORIZONTAL) {
+		if(direction == TWEEN_DIRECTION.HORIZONTAL) {
 			tempPos.x = 1500f;
 			trans.localPosition = tempPos;
 		} else {

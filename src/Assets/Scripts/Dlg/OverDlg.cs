@@ -63,8 +63,8 @@ public class OverDlg : PauseDlg {
 		base.Hide ();
 	}
 	
-	public bool isShow() {
-		return (!gameObject || !gameObject.active) ? true : false;
+	public bool isHidden() {
+		return !gameObject || !gameObject.active;
 	}
 	#endregion
 	

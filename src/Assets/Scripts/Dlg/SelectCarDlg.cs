@@ -233,17 +233,17 @@ public class SelectCarDlg : BaseUI
 	public void ReinforcedCar()
 	{
 		int idx = cars.idx;
-		int curLife = 0;
+		int curLevel = 0;
 		switch (reinforcedKind)
 		{
 		case REINFORCED_KIND.LIFE:
 			LocalDB.gold -= Global.CAR_REINFORCE_LIFE_PRICE[idx] + PRICE_OFFSET;
-			curLife = LocalDB.reinforcedLife[idx] + 1;
-			if (curLife > Global.CAR_EXTENDED_LIFE[idx])
+			curLevel = LocalDB.reinforcedLife[idx] + 1;
+			if (curLevel > Global.CAR_EXTENDED_LIFE[idx])
 			{
-				curLife = Global.CAR_EXTENDED_LIFE[idx];
+				curLevel = Global.CAR_EXTENDED_LIFE[idx];
 			}
-			LocalDB.reinforcedCarLife(idx, curLife);
+			LocalDB.reinforcedCarLife(idx, curLevel);
 			LocalDB.save();
 			
 			gold.text = LocalDB.gold.ToString();
@@ -251,12 +251,12 @@ public class SelectCarDlg : BaseUI
 			break;
 		case REINFORCED_KIND.SPEED:
 			LocalDB.gold -= Global.CAR_REINFORCE_SPEED_PRICE[idx] + PRICE_OFFSET;
-			curLife = LocalDB.reinforcedSpeed[idx] + 1;
-			if (curLife > Global.EXTENDED_CAR_SPEED[idx])
+			curLevel = LocalDB.reinforcedSpeed[idx] + 1;
+			if (curLevel > Global.EXTENDED_CAR_SPEED[idx])
 			{
-				curLife = Global.EXTENDED_CAR_SPEED[idx];
+				curLevel = Global.EXTENDED_CAR_SPEED[idx];
 			}
-			LocalDB.reinforcedCarSpeed(idx, curLife);
+			LocalDB.reinforcedCarSpeed(idx, curLevel);
 			LocalDB.save();
 			
 			gold.text = LocalDB.gold.ToString();
@@ -264,12 +264,12 @@ public class SelectCarDlg : BaseUI
 			break;
 		case REINFORCED_KIND.SCORE:
 			LocalDB.gold -= Global.CAR_REINFORCE_SCORE_PRICE[idx] + PRICE_OFFSET;
-			curLife = LocalDB.reinforcedScore[idx] + 1;
-			if (curLife > Global.SCORE_MULTI_STEP_INT[idx])
+			curLevel = LocalDB.reinforcedScore[idx] + 1;
+			if (curLevel > Global.SCORE_MULTI_STEP_INT[idx])
 			{
-				curLife = Global.SCORE_MULTI_STEP_INT[idx];
+				curLevel = Global.SCORE_MULTI_STEP_INT[idx];
 			}
-			LocalDB.reinforcedCarScore(idx, curLife);
+			LocalDB.reinforcedCarScore(idx, curLevel);
 			LocalDB.save();
 			
 			gold.text = LocalDB.gold.ToString();
@@ -351,12 +351,12 @@ public class SelectCarDlg : BaseUI
 			// updating lock or unlock UI
 			var ctn = lockPan.transform;
 			Transform trans = null;
-			bool hasBuy = false;
+			bool locked = false;
 			for (int i=ctn.childCount-1; i>=0; i--)
 			{
 				trans = ctn.GetChild(i);
-				hasBuy = isLocked(i);
-				if (hasBuy)
+				locked = isLocked(i);
+				if (locked)
 				{
 					trans.FindChild("lock").gameObject.active = true;
 					trans.FindChild("unlock").gameObject.active = false;
@@ -373,8 +373,8 @@ public class SelectCarDlg : BaseUI
 			}
 
 			//updating select icon UI
-			hasBuy = isLocked(value);
-			if (hasBuy)
+			locked = isLocked(value);
+			if (locked)
 			{
 				ctn.GetChild(cars.idx).FindChild("selectedLocked").gameObject.SetActiveRecursively(true);
 				ctn.GetChild(cars.idx).FindChild("unlock").gameObject.SetActiveRecursively(false);
@@ -437,10 +437,10 @@ public class SelectCarDlg : BaseUI
 				}
 			}
 
-			buy.SetActiveRecursively(hasBuy);
-			coinContainer.SetActiveRecursively(hasBuy);
+			buy.SetActiveRecursively(locked);
+			coinContainer.SetActiveRecursively(locked);
 			
-			if (!hasBuy)
+			if (!locked)
 				LocalDB.selectCar = value;
 		}
 	}
@@ -495,7 +495,7 @@ internal class ShowCars
 		panel.gameObject.active = true;
 		floor.SetActiveRecursively(true);
 
-		int dex = index < 0 ? Count - 1 : index >= Count ? 0 : index;
+		int newIdx = index < 0 ? Count - 1 : index >= Count ? 0 : index;
 		if (_idx >= 0)
 		{
 			GameObject car = cars[_idx];
@@ -527,32 +527,31 @@ internal class ShowCars
 				}));
 			}
 		}
-        _idx = dex;
+        _idx = newIdx;
 	
-		var car2 = cars[_idx];
-		activeCar = car2;
-		car2.SetActiveRecursively(true);
+		activeCar = cars[_idx];
+		activeCar.SetActiveRecursively(true);
 		if (activeCar.transform.parent != panel)
 		{
 			activeCar.transform.parent = panel;
 		}
 
-		var pos3 = new Vector3(carOriginalPosX, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
+		var endPos = new Vector3(carOriginalPosX, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
 		if (hitRightButton)
 		{
-			var pos2 = new Vector3(Global.SELECTEDCAR_CAR_ORIGINAL_POSITION, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
-			activeCar.transform.localPosition = pos2;
-			Go.to (activeCar.transform, ANIMATION_TIME, new GoTweenConfig().localPosition(pos3).setEaseType(GoEaseType.CubicOut)
+			var startPos = new Vector3(Global.SELECTEDCAR_CAR_ORIGINAL_POSITION, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
+			activeCar.transform.localPosition = startPos;
+			Go.to (activeCar.transform, ANIMATION_TIME, new GoTweenConfig().localPosition(endPos).setEaseType(GoEaseType.CubicOut)
 			       .onComplete(delegate(AbstractGoTween go) {
 				activeCar.transform.parent = parent;
 			}));
 		}
 		else
 		{
-			var pos2 = new Vector3(-Global.SELECTEDCAR_CAR_ORIGINAL_POSITION, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
-			activeCar.transform.localPosition = pos2;
+			var startPos = new Vector3(-Global.SELECTEDCAR_CAR_ORIGINAL_POSITION, activeCar.transform.localPosition.y, activeCar.transform.localPosition.z);
+			activeCar.transform.localPosition = startPos;
 			
-			Go.to (activeCar.transform, ANIMATION_TIME, new GoTweenConfig().localPosition(pos3).setEaseType(GoEaseType.CubicOut)
+			Go.to (activeCar.transform, ANIMATION_TIME, new GoTweenConfig().localPosition(endPos).setEaseType(GoEaseType.CubicOut)
 			       .onComplete(delegate(AbstractGoTween go) {
 				activeCar.transform.parent = parent;
 			}));

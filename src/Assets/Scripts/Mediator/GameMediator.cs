@@ -121,7 +121,7 @@ public class GameMediator : Mediator
                 Game.Instance.RestartGame();
                 break;
             case "pauseGame":
-                if (over.isShow())
+                if (over.isHidden())
                 {
                     pause.Show();
                 }
