@@ -536,31 +536,31 @@ public class Game : MonoBehaviour {
 			hasShowedAchieSignList[0] = true;
 			ui.achievementSignMeter = 1000;
 			ui.ShowAchievementCue();
-			LocalDB.saveAchievement("1000meter", 1);
+			LocalDB.saveAchievement("1000meter", (int)Achievement_S.UNLOCKED_ACHIEVEMENT);
 			LocalDB.save();
 		} else if (!hasShowedAchieSignList[1] && ui.distance > 2000 && ui.distance < 3000) {
 			hasShowedAchieSignList[1] = true;
 			ui.achievementSignMeter = 2000;
 			ui.ShowAchievementCue();
-			LocalDB.saveAchievement("2000meter", 1);
+			LocalDB.saveAchievement("2000meter", (int)Achievement_S.UNLOCKED_ACHIEVEMENT);
 			LocalDB.save();
 		} else if (!hasShowedAchieSignList[2] && ui.distance > 3000 && ui.distance < 4000) {
 			hasShowedAchieSignList[2] = true;
 			ui.achievementSignMeter = 3000;
 			ui.ShowAchievementCue();
-			LocalDB.saveAchievement("3000meter", 1);
+			LocalDB.saveAchievement("3000meter", (int)Achievement_S.UNLOCKED_ACHIEVEMENT);
 			LocalDB.save();
 		} else if (!hasShowedAchieSignList[3] && ui.distance > 4000 && ui.distance < 5000) {
 			hasShowedAchieSignList[3] = true;
 			ui.achievementSignMeter = 4000;
 			ui.ShowAchievementCue();
-			LocalDB.saveAchievement("4000meter", 1);
+			LocalDB.saveAchievement("4000meter", (int)Achievement_S.UNLOCKED_ACHIEVEMENT);
 			LocalDB.save();
 		} else if (!hasShowedAchieSignList[4] && ui.distance > 5000 && ui.distance < 6000) {
 			hasShowedAchieSignList[4] = true;
 			ui.achievementSignMeter = 5000;
 			ui.ShowAchievementCue();
-			LocalDB.saveAchievement("5000meter", 1);
+			LocalDB.saveAchievement("5000meter", (int)Achievement_S.UNLOCKED_ACHIEVEMENT);
 			LocalDB.save();
 		}
 	}
@@ -661,7 +661,7 @@ public class Game : MonoBehaviour {
 	static void GetCoin(Item item, bool destroyFlag = true)
 	{
 		LocalDB.gold += 5;
-		Effects.Show (101, item.transform.position, 5); // 5为金币上升值
+		Effects.Show (Effects.E_COIN, item.transform.position, 5); // 5为金币上升值
 		item.SetActiveRecursively (false, true);
 		scene.list_items.Remove(item);
 	}

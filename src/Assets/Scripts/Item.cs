@@ -87,7 +87,7 @@ public class Item : DeObject
                 Facade.Instance.SendNotification("playSound", "eat_coins");
                 _moveTarget = null;
                 LocalDB.gold += 5;
-                Effects.Show(101, transform.position, new object[] { 5 });
+                Effects.Show(Effects.E_COIN, transform.position, new object[] { 5 });
                 SetActiveRecursively(false, true);
                 GameScene.Instance.list_items.Remove(this);
                 return;

@@ -158,7 +158,7 @@ public class PoliceCar : Car
                 {
                     if (distanceZ > 0)
                     {
-                        this.state = 0;
+                        this.state = ST_NORMAL;
                     }
                     else
                     {
@@ -383,7 +383,7 @@ public class PoliceCar : Car
         if (active){
             return;
         }
-        _state = 0;
+        _state = ST_NORMAL;
         SetActiveRecursively(true, true);
         Speed = UnityEngine.Random.Range(Global.NPC_CAR_SPEED[0], Global.NPC_CAR_SPEED[1]);
         SetX(Global.RANDOM_OBJ_POSX[UnityEngine.Random.Range(0, Global.RANDOM_OBJ_POSX.Length)],false);
@@ -395,7 +395,7 @@ public class PoliceCar : Car
     public override void Dispose(){
         if (transform){
             IsCollider = false;
-            _state = 0;
+            _state = ST_NORMAL;
             _lastDeactiveTime = Time.time;
             Rigidbody rb = transform.GetComponent<Rigidbody>();
             if (rb != null)

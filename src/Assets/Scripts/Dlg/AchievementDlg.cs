@@ -111,7 +111,7 @@ class AchievementItem{
 			introduction = LocalDB.achievementsStatusList[index].introduction;
 			name = LocalDB.achievementsStatusList[index].name;
 			this.m_trans.gameObject.active = value;
-			if (LocalDB.achievementsStatusList[index].status == 1) {
+			if (LocalDB.achievementsStatusList[index].status == (int)Achievement_S.UNLOCKED_ACHIEVEMENT) {
 				_new.gameObject.SetActiveRecursively (true);
 				_receiveBtn.gameObject.SetActiveRecursively(true);
 			}
@@ -123,7 +123,7 @@ class AchievementItem{
 	}
 	
 	public bool isNewAchievement() {
-		return (status == 1) ? true : false;
+		return status == (int)Achievement_S.UNLOCKED_ACHIEVEMENT;
 	}
 
 	public int meter {
@@ -175,7 +175,7 @@ class AchievementItem{
 	}
 	
 	public void processReceiveClick() {
-		if(status != 1)
+		if(status != (int)Achievement_S.UNLOCKED_ACHIEVEMENT)
 			return; 
 		status = 2;
 		//奖励到账，显示

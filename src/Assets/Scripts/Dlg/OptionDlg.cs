@@ -99,7 +99,7 @@ public class OptionDlg : BaseUI {
 	void OnSliderChangeGravitySensor () {
 		IFacade app = Facade.Instance;
 		app.SendNotification(Notifications.PLAY_SOUND, "click");
-		Game.gravitySensorScale = 0.4f * (LocalDB.gravitySensor = gravitySensorSlider.sliderValue);
+		Game.gravitySensorScale = Game.MAX_GRAVITY_SENSOR_SCALE * (LocalDB.gravitySensor = gravitySensorSlider.sliderValue);
 	}
 	void OnSliderChangeMusicVolume () {
 		IFacade app = Facade.Instance;

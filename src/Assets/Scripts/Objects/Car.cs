@@ -249,7 +249,7 @@ public abstract class Car : DeObject
                 if(car.Type == 5)
                 {
                     dis = car.GetZ(false) - collider.transform.position.z;
-                    if (dis > 6f || dis < -4.8f || car.state == 3 || car.state == 4)
+                    if (dis > 6f || dis < -4.8f || car.state == PoliceCar.ST_CHASE || car.state == PoliceCar.ST_OVERTAKE)
                     {
                         continue;
                     }
