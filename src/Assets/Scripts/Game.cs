@@ -342,7 +342,7 @@ public class Game : MonoBehaviour {
 					_body.mass = Global.MY_CAR_MASS[selectCar];
 					_body.drag = Global.MY_CAR_DRAG[selectCar];
 					_body.AddRelativeForce(new Vector3(0,0, 10));
-					_body.AddTorque(new Vector3(0f, (float)UnityEngine.Random.Range(0, 360), 0));
+					_body.AddTorque(new Vector3(0f, UnityEngine.Random.Range(0, 360), 0));
 					_moveSpeed.z -= speed_after_collide;
 					if ((mycar_transform.position.z < camera_transform.position.z + 50)) {
 						mycar_transform.position += _moveSpeed * Time.deltaTime;

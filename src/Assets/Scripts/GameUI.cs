@@ -219,7 +219,7 @@ public class GameUI : MonoBehaviour {
 			_speedUnits.text = ((int)(_speedNum % 10)).ToString();
 			_speedTens.text = ((int)(_speedNum % 100f / 10)).ToString();
 			_speedHundred.text = ((int)(_speedNum / 100f)).ToString();
-			value = 1f - (_speedNum / (float)speedMax);
+			value = 1f - (_speedNum / speedMax);
 			leftAcc.sliderValue = value;
 			rightAcc.sliderValue = value;
 		}

@@ -358,7 +358,7 @@ public sealed class LocalDB {
 	 * 重力感测灵敏度是否开启
 	 */
 	public static bool isGravitySensor {
-		get{return PlayerPrefs.GetInt(IS_GRAVITY_SENSOR, 1) == 1 ? true : false;}
+		get{return PlayerPrefs.GetInt(IS_GRAVITY_SENSOR, 1) == 1;}
 		set{if (value) {
 				PlayerPrefs.SetInt(IS_GRAVITY_SENSOR, 1);
 			}

@@ -332,7 +332,7 @@ public class PoliceCar : Car
     /// </summary>
     private void dodgeMoto() {
         foreach (Car car in activeCars) {
-            if ((object)car != (object)this) {
+            if (car != this) {
                 if (car.collider.bounds.Intersects(this.collider.bounds)) {
                     break;
                 }
@@ -346,7 +346,7 @@ public class PoliceCar : Car
     {
         foreach (Car item in activeCars)
         {
-            if ((object)item != (object)this)
+            if (item != this)
             {
                 if (item.collider.bounds.Intersects(this.collider.bounds))
                 {

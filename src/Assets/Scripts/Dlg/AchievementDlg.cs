@@ -12,7 +12,6 @@ public class AchievementDlg : BaseUI {
 	}
 
 	public override void Show() {
-		Transform item = transform;
 		base.Show();
 		
 		if (achievementItems.Count == 0) {
@@ -24,10 +23,8 @@ public class AchievementDlg : BaseUI {
 				++dbIdx;
 			}
 		} else {
-			int i = 0;
 			foreach(AchievementItem p in achievementItems) {
-				achievementItems[i].active = true;
-				i++;
+				p.active = true;
 			}
 		}
 	}

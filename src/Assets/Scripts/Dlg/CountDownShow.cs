@@ -28,9 +28,9 @@ public class CountDownShow : BasePopupUI {
 		hint.position = new Vector3(1500, hintOriginalPos.y, 0);
 		Go.to(hint, 0.4f, new GoTweenConfig().position(hintOriginalPos).setEaseType(GoEaseType.BackOut).onComplete((c) => {
 			enabled = true;
-            Vector3 pos = hint.transform.position;
+            Vector3 pos = hint.position;
             pos.z--;
-            hint.transform.position  = pos;
+            hint.position  = pos;
 		}));
 		foreach (GameObject go in nums) {
 			go.SetActiveRecursively(false);

@@ -48,7 +48,7 @@ public class MainMenu : BaseUI {
 		frameCounter++;
 		if(frameCounter%25 == 0) {
 			
-			if(hasReachEnd == true){
+			if(hasReachEnd){
 				Go.to(playBtn, 0.5f, new GoTweenConfig().scale(1.05f, false));
 				hasReachEnd = false;
 			} else {
@@ -118,9 +118,7 @@ public class MainMenu : BaseUI {
 	
 	/*tween*/
 	void showBtns(TWEEN_DIRECTION direction, Transform trans) {
-		Vector3 pos = new Vector3();
-		
-		pos = trans.localPosition;
+		Vector3 pos = trans.localPosition;
 		Vector3 tempPos = pos;
 		if(direction == TWEEN_DIRECTION.HORIZONTAL) {
 			tempPos.x = 1500f;

@@ -9,12 +9,9 @@ public class RankDlg : BaseUI {
 	
 	#region implement
 	public override void Show() {
-		//button
-		Transform rankTrans = transform;
-		
 		//init items
 		if(items.Count <= 0) {
-			IceItemContainer container = rankTrans.Find("DragPanel/ItemLayer").GetComponent<IceItemContainer>();
+			IceItemContainer container = transform.Find("DragPanel/ItemLayer").GetComponent<IceItemContainer>();
 			container.Reposition();
 			foreach (Transform item in container.Items) {
 				items.Add(new RankItem(item));

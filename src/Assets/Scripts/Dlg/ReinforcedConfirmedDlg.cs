@@ -7,7 +7,7 @@ public class ReinforcedConfirmedDlg : ConfirmDlg {
 		Facade.Instance.SendNotification(Notifications.REINFORCED_CAR, gameObject);
 	}
 	
-	protected virtual void OnCancel () {
+	protected override void OnCancel () {
 		Hide();
 	}
 }

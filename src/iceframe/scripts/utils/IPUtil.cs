@@ -24,7 +24,7 @@ namespace IceEngine.Utils
                 result = result.Substring(result.IndexOf("<td id=\"ipinfo\" style=\"padding-right:10px;vertical-align:top;width:380px\">"));
                 result = result.Remove(result.IndexOf("</table>")).Replace("\r\n", string.Empty);
 
-                var values = System.Text.RegularExpressions.Regex.Split(result, "</th><td>", RegexOptions.IgnoreCase);
+                var values = Regex.Split(result, "</th><td>", RegexOptions.IgnoreCase);
                 string line = null;
                 for (int i = 0; i < values.Length; i++)
                 {
