@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using IceEngine.Interfaces;
 using IceEngine.Patterns;
-using UnityEngine;
 
 /// <summary>
 /// 压速车

@@ -5,7 +5,7 @@ using IceEngine.Interfaces;
 
 public class GameMediator : Mediator
 {
-    public const string NAME = "GameMediator";
+    public new const string NAME = "GameMediator";
 
     private IceSoundManager soundManager;
     private CountDownShow countDown;
