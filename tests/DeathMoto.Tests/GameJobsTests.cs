@@ -25,6 +25,8 @@ public class GameJobsTests : GameTest
         Assert.Equal(Game.ST_RUN, Game.Instance.state);
         Assert.NotEqual("0", Text(HUD + "TimeTxt"));
         Assert.True(Get<AudioSource>("/SoundManager/Music/bgm").isPlaying);
+        Assert.Null(GameScene.LoadGameObject("NoSuchPrefab"));
+        Assert.Contains(logs, l => l.StartsWith("The gameObject NoSuchPrefab doesn't exist"));
     }
 
     [Fact]
@@ -34,8 +36,10 @@ public class GameJobsTests : GameTest
         Ride();
         Do("hold leftButton", "wait 0.5", "release");
         Assert.True(Moto.position.x < -1);
+        Assert.InRange(Moto.eulerAngles.z, 180, 360);
         Do("hold rightButton", "wait 0.5", "release");
         Assert.Equal(0f, Moto.position.x, 0);
+        Assert.InRange(Moto.eulerAngles.z, 0, 180);
         float groundAhead = UnityEngine.Object.FindObjectsOfType(typeof(SceneObject)).Max(s => ((SceneObject)s).transform.position.z);
         Do("hold", "wait 4");
         Assert.Equal(Global.MAX_CAR_SPEED[0], Speed);
@@ -183,5 +187,7 @@ public class GameJobsTests : GameTest
         Do("tap Restart", "wait 0.5");
         Assert.True(Shown(DLG + "CountDown"));
         Assert.Equal(Game.ST_COUNTDOWN, Game.Instance.state);
+        Do("tap", "wait 7", "tap Submit");
+        Assert.Equal(new[] { "Player1", "Player1" }, LocalDB.rankList.Where(r => r.name != "Best").Select(r => r.name));
     }
 }

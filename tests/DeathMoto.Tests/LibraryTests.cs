@@ -64,6 +64,7 @@ public class LibraryTests : GameTest
         Assert.Equal("aGVsbG8gbW90bw==", Base64Util.Encode("hello moto"));
         Assert.Equal("hello moto", Base64Util.Decode("aGVsbG8gbW90bw=="));
         Assert.Equal("900150983CD24FB0D6963F7D28E17F72", MCryptUtil.Md5("abc"));
+        Assert.Equal("837D4938EC1D5836484D61218C11C6FE", MCryptUtil.Md5("ø"));
         Assert.Equal(10f, MathUtil.RoundBetween(370f, 360f));
         Assert.Equal(-10f, MathUtil.RoundBetween(-370f, -360f));
         Assert.Equal(90f, MathUtil.RoundBetween(90f, 360f));
@@ -114,6 +115,9 @@ public class LibraryTests : GameTest
         Assert.Equal("gamma", File.ReadAllText(target));
         FileUtil.DeleteFile("a.txt");
         Assert.False(File.Exists(target));
+        FileUtil.CreateFile("missing.txt", null, "file://" + dir + "/");
+        Assert.False(File.Exists("missing.txt"));
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "missing.txt")));
         Assert.StartsWith("jar:file://", FileUtil.DEFAULT_PATH);
     }
 
@@ -191,6 +195,10 @@ public class LibraryTests : GameTest
         List<Vector3> square = new List<Vector3> { new Vector3(0, 0), new Vector3(10, 0), new Vector3(10, 10), new Vector3(0, 10), new Vector3(0, 0) };
         Assert.Equal(1, ShapeUtility.IsPointInPolygon(new Vector3(5, 5), square, 4));
         Assert.Equal(0, ShapeUtility.IsPointInPolygon(new Vector3(15, 5), square, 4));
+        // the first ray tried (at 1 rad) runs exactly through the triangle's top vertex
+        Vector3 top = new Vector3(9999999f / 1048576, Mathf.Tan(1) * 9999999f / 1048576);
+        List<Vector3> triangle = new List<Vector3> { new Vector3(-10, -10), new Vector3(20, -5), top, new Vector3(-10, -10) };
+        Assert.Equal(1, ShapeUtility.IsPointInPolygon(Vector3.zero, triangle, 3));
     }
 
     [Fact]
@@ -223,6 +231,11 @@ public class LibraryTests : GameTest
             Assert.Equal(chosen < 0 ? 4 : chosen, stop);
             Assert.Equal(0f, slot.Items[stop].localPosition.y, 3);
         }
+        IceSlot empty = new GameObject("EmptyReel").AddComponent<IceSlot>();
+        empty.Items = new Transform[0];
+        empty.Reposition = true;
+        Host.Frames(1);
+        Assert.False(empty.Reposition);
     }
 
     [Fact]

@@ -45,8 +45,9 @@ public class RulesTests : GameTest
     public void LocalDB_lists_unlocked_achievements_first_and_never_lowers_a_status()
     {
         LocalDB.saveAchievement("4000meter", 1);
-        Assert.Equal("4000meter", LocalDB.achievementsStatusList[0].name);
+        ResetLocalDB();
         Assert.Equal(1, LocalDB.hasNewAchievements);
+        Assert.Equal("4000meter", LocalDB.achievementsStatusList[0].name);
         LocalDB.saveAchievement("4000meter", 2);
         LocalDB.saveAchievement("4000meter", 1);
         Assert.Equal(new[] { 0, 1, 2, 3, 4 }, LocalDB.achievementsStatusList.Select(a => a.index));
@@ -122,6 +123,14 @@ public class RulesTests : GameTest
                 if (i == 0) Assert.Equal(PoliceCar.ST_CHASE, police.state);
             }
             Assert.Equal(speed < Game.maxSpeed * 0.6f ? PoliceCar.ST_OVERTAKE : PoliceCar.ST_GIVEUP, police.state);
+            if (police.state != PoliceCar.ST_OVERTAKE) continue;
+            // overlapping the moto from its left, the overtaking police car turns right, the way it dodges
+            typeof(Car).GetField("dir", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(police, Car.TURN_DIR.NORMAL);
+            police.SetX(Moto.position.x - 0.5f, false);
+            police.SetZ(Moto.position.z, false);
+            Car.UpdateActiveCars(float.MinValue);
+            Host.Frames(20);
+            Assert.InRange(police.transform.eulerAngles.y, 1, 180);
         }
         Game.Instance.police.state = PoliceCar.ST_OVERTAKE;
         Ride(true);

@@ -216,12 +216,12 @@ public class Game : MonoBehaviour {
 					}
 				}	
 			}
-			float distance_x = scaleX * scaleX * 120;
+			float distance_x = scaleX * Mathf.Abs (scaleX) * 120;
 			float limit = 5;
 			
 			distance_x = distance_x >= limit ? limit : distance_x <= -limit ? -limit : distance_x;
 			
-			float distance_y = scaleX * scaleX * 120;
+			float distance_y = scaleX * Mathf.Abs (scaleX) * 120;
 			distance_y = distance_y >= limit ? limit : distance_y <= -limit ? -limit : distance_y;
 			mycar_transform.eulerAngles =
 					new Vector3 (mycar_initEulerAngle.x,  distance_y,  distance_x);

@@ -186,7 +186,8 @@ public class GameScene : MonoBehaviour {
     }
 
     public static GameObject LoadGameObject(string _name) {
-        GameObject objCache = UnityEngine.Object.Instantiate(Resources.Load(_name)) as GameObject;
+        UnityEngine.Object res = Resources.Load(_name);
+        GameObject objCache = res == null ? null : UnityEngine.Object.Instantiate(res) as GameObject;
         if (objCache == null) {
             Debug.LogError("The gameObject " + _name + " doesn't exist in the Resource fold, please check the resource.");
         }

@@ -111,15 +111,14 @@ public sealed class LocalDB {
 					_achievementsStatusList = JSON.Instance.ToObject<List<AchievementStatusObj>> (achievementsStatus);
 				}
 				
-			} else {
+			}
 			
-				foreach (AchievementStatusObj obj in _achievementsStatusList) {
-					
-					if (obj.status == (int)Achievement_S.UNLOCKED_ACHIEVEMENT) {
-						count++;
-					}
-					
+			foreach (AchievementStatusObj obj in _achievementsStatusList) {
+				
+				if (obj.status == (int)Achievement_S.UNLOCKED_ACHIEVEMENT) {
+					count++;
 				}
+				
 			}
 			
 			return count;

@@ -215,12 +215,12 @@ public class PoliceCar : Car
                     if (distanceX < dodgeX)
                     {
                         CurPos.x += dodgeX;
-                        Turn(Car.TURN_DIR.LEFT);
+                        Turn(Car.TURN_DIR.RIGHT);
                     }
                     else if (distanceX > dodgeX)
                     {
                         CurPos.x -= dodgeX;
-                        Turn(Car.TURN_DIR.RIGHT);
+                        Turn(Car.TURN_DIR.LEFT);
                     }
                 }
                 if (CheckDodge() || haveColl)

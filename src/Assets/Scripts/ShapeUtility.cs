@@ -17,7 +17,7 @@ public class ShapeUtility
 	/// </summary>
 	private static bool pall(Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p4)
 	{
-		if (Mathf.Abs((p1.y - p2.y) * (p3.x - p4.y) - (p1.x - p2.x) * (p3.y - p4.y)) != 0)
+		if (Mathf.Abs((p1.y - p2.y) * (p3.x - p4.x) - (p1.x - p2.x) * (p3.y - p4.y)) != 0)
 			return true;
 		else
 			return false;
@@ -30,7 +30,7 @@ public class ShapeUtility
 		float d1 = DistanceTwoPoints(p1, p);
 		float d2 = DistanceTwoPoints(p, p2);
 		float d3 = DistanceTwoPoints(p1, p2);
-		if (Mathf.Abs(d1 + d2 - d3) < 0.000001f)
+		if (Mathf.Abs(multi(p, p2, p1)) / d3 < 0.000001f && d1 <= d3 && d2 <= d3)
 			return true;
 		else
 			return false;
@@ -79,7 +79,7 @@ public class ShapeUtility
 		float angle;
 		Vector3 temp = new Vector3(0, 0, 0);
 		int i;
-		for (angle = 1; angle < pi / 2; angle++)
+		for (angle = 1; angle < pi / 2; angle += 0.1f)
 		{
 			float k = Mathf.Tan(angle);
 			temp.x = inf;
@@ -94,7 +94,7 @@ public class ShapeUtility
 			if (flag == 1)
 				continue;
 			for (i = 0; i < n; i++)
-				if (pall(p0, temp, p[i], p[i + 1])) //判断线段是否所在直线相交
+				if (!pall(p0, temp, p[i], p[i + 1])) //判断线段是否所在直线相交
 				{
 					flag = 1;
 					break;

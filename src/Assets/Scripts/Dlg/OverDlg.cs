@@ -126,7 +126,7 @@ public class OverDlg : PauseDlg {
 		transform.Find("Submit").gameObject.SetActiveRecursively(false);
 		string name = input.text;
 		LocalDB.addScore((name == "ENTER_NAME" || name == string.Empty || name == null ? "Player1" : name), GameUI.instance.score, TimeUtil.FormatMilliSecondsToString(GameUI.instance.time, 2, false));
-		input.text = "Enter NAME";
+		input.text = "ENTER_NAME";
 		ShowSubmit();
 	}
 }

@@ -32,7 +32,7 @@ namespace IceEngine.Utils
                 if (!string.IsNullOrEmpty(webplayerFile.error))
                 {
                     Debug.Log("Error unpacking " + path + name);
-                    targetDir = string.Empty;
+                    return;
                 }
                 File.WriteAllBytes(targetDir + name, webplayerFile.bytes);
             }

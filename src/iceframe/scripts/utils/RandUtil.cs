@@ -20,7 +20,7 @@ namespace IceEngine.Utils
         {
             rngp.GetBytes(rb);
             int value = BitConverter.ToInt32(rb, 0);
-            return value < 0 ? -value : value;
+            return value < 0 ? -(value + 1) : value;
         }
 
         /// <summary>

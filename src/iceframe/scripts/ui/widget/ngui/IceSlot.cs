@@ -24,7 +24,7 @@ public class IceSlot : MonoBehaviour {
     private float speedAcc;
 
     void Start() {
-        if (Items == null)
+        if (Items == null || Items.Length == 0)
         {
             return;
         }
