@@ -118,6 +118,7 @@ public class LibraryTests : GameTest
         FileUtil.CreateFile("missing.txt", null, "file://" + dir + "/");
         Assert.False(File.Exists("missing.txt"));
         Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "missing.txt")));
+        Assert.Null(FileUtil.ReadFile("missing.txt", "file://" + dir + "/"));
         Assert.StartsWith("jar:file://", FileUtil.DEFAULT_PATH);
     }
 

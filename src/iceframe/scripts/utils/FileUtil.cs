@@ -49,7 +49,7 @@ namespace IceEngine.Utils
                 if (!string.IsNullOrEmpty(webplayerFile.error))
                 {
                     Debug.Log("Error unpacking " + path + name);
-                    targetDir = string.Empty;
+                    return null;
                 }
                 return Encoding.Default.GetString(webplayerFile.bytes);
             }
