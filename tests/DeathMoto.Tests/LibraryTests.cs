@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using IceEngine.Utils;
 using UnityEngine;
@@ -139,7 +140,9 @@ public class LibraryTests : GameTest
     [Fact]
     public void IPUtil_parses_the_ip_tracer_page_served_through_the_proxy()
     {
-        Pump(() => IPUtil.City != null);
+        // one request: each read of a value still unknown asks the page again
+        Assert.Null(IPUtil.City);
+        Pump(() => typeof(IPUtil).GetField("city", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null);
         Assert.Equal("10.20.30.40", IPUtil.IP_Address);
         Assert.Equal("NO", IPUtil.CountryCode);
         Assert.Equal("Norway", IPUtil.Country);

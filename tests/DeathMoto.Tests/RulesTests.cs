@@ -134,6 +134,7 @@ public class RulesTests : GameTest
         }
         Game.Instance.police.state = PoliceCar.ST_OVERTAKE;
         Ride(true);
+        Car.ClearActiveCars();
         Global.m_gamePause = true;
         Game.Instance.police.SetActiveRecursively(true);
         Game.Instance.police.state = PoliceCar.ST_OVERTAKE;
